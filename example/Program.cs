@@ -73,7 +73,7 @@ static void Show()
     LineNew round = Scene.round;
     Console.WriteLine($"timer: {round.timeText.text} | tutorial: {round.tutText.text}");
     Console.WriteLine("lines: " + string.Join(", ", round.lines.Select((line, i) => $"{i} " + Turning(line.GetComponent<LineRotation>()))));
-    Console.WriteLine($"stars collected: {round.targets.Count(star => star.GetComponent<Targets>().isTouched)} of {round.targets.Length}");
+    Console.WriteLine($"stars collected: {round.targets.Count(star => star.GetComponent<Targets>().isTouched)} of {round.targets.Length} | blue star: {round.blueStar.GetComponent<SpriteRenderer>().sprite?.name ?? "cleared"}");
     int[] completed = Enumerable.Range(0, 9).Where(i => round.questText[i].color.Equals(round.completeQuest)).ToArray();
     Console.WriteLine($"quests completed: {(completed.Length == 0 ? "none" : string.Join(" ", completed))}"
         + $" | quest-completed text: {(round.questCompletedObject.gameObject.activeSelf ? "shown" : "hidden")}");

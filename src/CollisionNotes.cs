@@ -22,6 +22,7 @@ public class CollisionNotes : MonoBehaviour {
         notes[6] = note7;
         notes[7] = note8;
         notes[8] = note9;
+        ResetIndex();
     }
 
     public void PlayCollision()

@@ -60,6 +60,11 @@ public class LineNew : MonoBehaviour {
         questCompletedObject.gameObject.SetActive(false);
 
         LineColors();
+        // One round in ten is a gold-star round.
+        if (Random.Range(0, 10) == 0)
+        {
+            EnableGold();
+        }
 
         cc = PlayerPrefs.GetInt("cc", 0);
         UpdateCC(cc);
@@ -379,7 +384,11 @@ public class LineNew : MonoBehaviour {
             if (PlayerPrefs.GetInt("quest" + i, 0) == 0)
             {
                 questsCompleted[i] = false;
-                isAllQuestsCompleted = false;
+                // Quest 8 itself is not among the quests it asks for.
+                if (i < 8)
+                {
+                    isAllQuestsCompleted = false;
+                }
             }
             else
             {
@@ -388,9 +397,9 @@ public class LineNew : MonoBehaviour {
             }
         }
 
-        // Quest 8 is met once the other eight are done; QuestCompleted then calls back here, and
-        // the second pass finds all nine set and ends, since quest 8 is already saved.
-        if(isAllQuestsCompleted)
+        // Quest 8 is met once the other eight (0 to 7) are done; QuestCompleted then calls back
+        // here, and the second pass finds quest 8 saved too and ends.
+        if(isAllQuestsCompleted && !questsCompleted[8])
         {
             QuestCompleted(8);
         }
@@ -467,7 +476,7 @@ public class LineNew : MonoBehaviour {
 				break;
 		}
 
-        // isGold is set only through EnableGold.
+        // isGold is set only through EnableGold, in one round of ten.
         if(isGold)
         {
             QuestCompleted(7);

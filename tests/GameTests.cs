@@ -328,4 +328,59 @@ public class GameTests
         Assert.False(panel.isOpen);
         Assert.Equal(1000f, panel.transform.localPosition.y);
     }
+
+    [Fact]
+    public void AllQuestsWonSavesQuest8AndTheNextRoundStillStarts()
+    {
+        foreach (int quest in new[] { 0, 1, 2, 3, 4, 6, 7 })
+        {
+            PlayerPrefs.SetInt("quest" + quest, 1);
+        }
+        Begin();
+        Assert.False(Saved(8));
+        Round.CCClicked();
+        TapLine(4);
+        WaitFor(Won);
+        Assert.True(Saved(5) && Saved(8));
+        Assert.True(Round.questCompletedObject.gameObject.activeSelf);
+
+        Retry();
+        Wait(0.2f);
+        Assert.Equal("To win this game retry to accomplish all quests.", Round.tutText.text);
+        Assert.All(Round.questText, text => Assert.Equal(Round.completeQuest, text.color));
+    }
+
+    [Fact]
+    public void GoldStarRoundWonSavesQuest7()
+    {
+        Begin();
+        for (int i = 0; i < 100 && Round.blueStar.GetComponent<SpriteRenderer>().sprite != Round.goldStarSprite; i++)
+        {
+            Retry();
+        }
+        Assert.Same(Round.goldStarSprite, Round.blueStar.GetComponent<SpriteRenderer>().sprite);
+        TapLine(1);
+        WaitFor(Won);
+        Assert.True(Saved(7));
+    }
+
+    [Fact]
+    public void NotesPlayInOrderFromARandomStartAndWrap()
+    {
+        HashSet<string> firstNotes = new HashSet<string>();
+        for (int seed = 0; seed < 5; seed++)
+        {
+            Begin(seed);
+            TapLine(4);
+            Wait(0.5f);
+            List<int> notes = Notes().Select(name => int.Parse(name.Substring(4))).ToList();
+            Assert.True(notes.Count > 9);
+            for (int i = 1; i < notes.Count; i++)
+            {
+                Assert.Equal(notes[i - 1] % 9 + 1, notes[i]);
+            }
+            firstNotes.Add(Notes()[0]);
+        }
+        Assert.True(firstNotes.Count > 1);
+    }
 }
