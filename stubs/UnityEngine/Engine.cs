@@ -93,6 +93,7 @@ namespace UnityEngine
         {
             foreach (Vector2[] shape in new[] { a, b })
             {
+                // A box's first two edges give its two axes; a point, two equal corners, gives none.
                 for (int i = 0; i + 1 < shape.Length && i < 2; i++)
                 {
                     Vector2 normal = new Vector2(shape[i].y - shape[i + 1].y, shape[i + 1].x - shape[i].x);
