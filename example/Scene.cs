@@ -7,9 +7,9 @@ using UnityEngine.UI;
 
 public static class Scene
 {
-    public const float LineGap = 1.8f, StarHeight = 1.5f;
+    const float LineGap = 1.8f, StarHeight = 1.5f;
     /// <summary>The stars stand halfway between these lines and the next.</summary>
-    public static readonly int[] StarsAfterLine = { 0, 3, 5, 8 };
+    static readonly int[] StarsAfterLine = { 0, 3, 5, 8 };
 
     public static LineNew round;
     public static MusicPlayer musicPlayer;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Random = UnityEngine.Random;
 
@@ -293,22 +294,22 @@ public class GameTests
         menu.MusicClicked();
         Engine.Step(Frame);
         Assert.Equal(0, PlayerPrefs.GetInt("music", 1));
-        Assert.Same(menu.musicOff, menu.music.GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.Same(menu.musicOff, menu.music.GetComponent<Image>().sprite);
         Assert.True(music.mute);
         menu.MusicClicked();
         Engine.Step(Frame);
-        Assert.Same(menu.musicOn, menu.music.GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.Same(menu.musicOn, menu.music.GetComponent<Image>().sprite);
         Assert.False(music.mute);
 
         Scene.Heard();
         menu.SFXClicked();
         Assert.Equal(0, PlayerPrefs.GetInt("sfx", 1));
-        Assert.Same(menu.sfxOff, menu.sfx.GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.Same(menu.sfxOff, menu.sfx.GetComponent<Image>().sprite);
         Round.CCClicked();
         menu.OpenPanel();
         Assert.Empty(Scene.Heard());
         menu.SFXClicked();
-        Assert.Same(menu.sfxOn, menu.sfx.GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.Same(menu.sfxOn, menu.sfx.GetComponent<Image>().sprite);
         Assert.Equal(new[] { "click" }, Scene.Heard());
     }
 
