@@ -24,11 +24,11 @@ public static class Scene
         sources.Clear();
 
         GameObject notes = Make("CollisionNotes", 0f, -5f);
-        notes.AddComponent<CollisionNotes>();
+        CollisionNotes collisionNotes = notes.AddComponent<CollisionNotes>();
         Sound(notes, null);
         for (int i = 1; i <= 9; i++)
         {
-            typeof(CollisionNotes).GetField("note" + i).SetValue(notes.GetComponent<CollisionNotes>(), new AudioClip { name = "note" + i });
+            typeof(CollisionNotes).GetField("note" + i).SetValue(collisionNotes, new AudioClip { name = "note" + i });
         }
 
         GameObject[] lines = new GameObject[10];
