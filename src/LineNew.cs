@@ -111,8 +111,8 @@ public class LineNew : MonoBehaviour {
                         clickedLine = i;
                     }
                 }
-                // Set only on a direct hit, so later taps and direction changes are locked for the
-                // rest of the round.
+                // Set on the first hit or near tap, so later taps and direction changes are locked
+                // for the rest of the round.
                 clickedBefore = true;
             }
             else if(touchPos.x > -30f && touchPos.x < 30f && touchPos.y > -40f && touchPos.y < 30f)
@@ -122,6 +122,8 @@ public class LineNew : MonoBehaviour {
                 {
                     timeCounting = true;
                     lines[CalculateNearLine(touchPos)].GetComponent<LineRotation>().StartRotation();
+                    clickedLine = nearLine;
+                    clickedBefore = true;
                 }
             }
         }
@@ -236,10 +238,8 @@ public class LineNew : MonoBehaviour {
         {
             // Colours repeat when there are more lines than colours.
             lines[i].GetComponent<SpriteRenderer>().color = colors[i % colors.Length];
-            // Blue takes the red channel here, so trails differ from the line colour unless red
-            // equals blue.
-            lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[i % colors.Length].r, colors[i % colors.Length].g, colors[i % colors.Length].r, trailAlpha);
-            lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[i % colors.Length].r, colors[i % colors.Length].g, colors[i % colors.Length].r, trailAlpha);
+            lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[i % colors.Length].r, colors[i % colors.Length].g, colors[i % colors.Length].b, trailAlpha);
+            lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[i % colors.Length].r, colors[i % colors.Length].g, colors[i % colors.Length].b, trailAlpha);
             // Every line has at least two children holding TrailRenderers.
             lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().sortingOrder = 1;
             lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().sortingOrder = 1;
@@ -262,16 +262,16 @@ public class LineNew : MonoBehaviour {
             if(i%2 == 0)
             {
                 lines[i].GetComponent<SpriteRenderer>().color = colors[colorIndex1];
-                lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex1].r, colors[colorIndex1].g, colors[colorIndex1].r, trailAlpha);
-                lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex1].r, colors[colorIndex1].g, colors[colorIndex1].r, trailAlpha);
+                lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex1].r, colors[colorIndex1].g, colors[colorIndex1].b, trailAlpha);
+                lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex1].r, colors[colorIndex1].g, colors[colorIndex1].b, trailAlpha);
                 lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().sortingOrder = 1;
                 lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().sortingOrder = 1;
             }
             else
             {
                 lines[i].GetComponent<SpriteRenderer>().color = colors[colorIndex2];
-                lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex2].r, colors[colorIndex2].g, colors[colorIndex2].r, trailAlpha);
-                lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex2].r, colors[colorIndex2].g, colors[colorIndex2].r, trailAlpha);
+                lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex2].r, colors[colorIndex2].g, colors[colorIndex2].b, trailAlpha);
+                lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex2].r, colors[colorIndex2].g, colors[colorIndex2].b, trailAlpha);
                 lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().sortingOrder = 1;
                 lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().sortingOrder = 1;
             }
@@ -285,8 +285,8 @@ public class LineNew : MonoBehaviour {
         for (int i = 0; i < lines.Length; i++)
         {
             lines[i].GetComponent<SpriteRenderer>().color = colors[colorIndex1];
-            lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex1].r, colors[colorIndex1].g, colors[colorIndex1].r, trailAlpha);
-            lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex1].r, colors[colorIndex1].g, colors[colorIndex1].r, trailAlpha);
+            lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex1].r, colors[colorIndex1].g, colors[colorIndex1].b, trailAlpha);
+            lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().startColor = new Color(colors[colorIndex1].r, colors[colorIndex1].g, colors[colorIndex1].b, trailAlpha);
             lines[i].transform.GetChild(0).gameObject.GetComponent<TrailRenderer>().sortingOrder = 1;
             lines[i].transform.GetChild(1).gameObject.GetComponent<TrailRenderer>().sortingOrder = 1;
         }
@@ -415,6 +415,9 @@ public class LineNew : MonoBehaviour {
             questImage.sprite = questSpriteHighlight;
 
             questCompletedObject.gameObject.SetActive(true);
+            // Undo the last text animation's growth and fade before it runs again.
+            questCompletedObject.fontSize -= questAnimTimeText;
+            questCompletedObject.color = new Color(questCompletedObject.color.r, questCompletedObject.color.g, questCompletedObject.color.b, 1f);
             questAnimTimeText = 0;
             questAnimText = true;
             sfxTarget.Play();
@@ -425,8 +428,8 @@ public class LineNew : MonoBehaviour {
 
     void Win()
     {
-        // Quests follow the line index of the first direct tap and the direction then in force;
-        // several indexes unlock nothing.
+        // Quests follow the index of the line first tapped, on or near it, and the direction then
+        // in force; several indexes unlock nothing.
         switch(clickedLine)
         {
             case 0:

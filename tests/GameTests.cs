@@ -133,6 +133,11 @@ public class GameTests
         Tap(Scene.LineX(2), 3f);
         Assert.True(Line(2).rotating);
         Assert.Equal(1, Round.lines.Count(line => line.GetComponent<LineRotation>().rotating));
+        // The near tap locks the round as a hit does.
+        Tap(Scene.LineX(8), 3f);
+        Round.CCClicked();
+        Assert.False(Line(8).rotating);
+        Assert.Equal(0, PlayerPrefs.GetInt("cc", 0));
 
         Begin();
         Tap(0f, 20f);
