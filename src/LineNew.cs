@@ -39,7 +39,7 @@ public class LineNew : MonoBehaviour {
 
     float animTime = 0f;
     bool animTiming = false;
-    bool retyAnim = false;
+    bool retryAnim = false;
     float retryAnimTime = 0;
 
     bool questAnim = false;
@@ -143,7 +143,7 @@ public class LineNew : MonoBehaviour {
         if(isWin)
         {
             timeCounting = false;
-            retyAnim = true;
+            retryAnim = true;
             animTiming = true;
             Win();
         }
@@ -158,7 +158,7 @@ public class LineNew : MonoBehaviour {
             }
         }
 
-        if(retyAnim)
+        if(retryAnim)
         {
             retryAnimTime += Time.deltaTime;
             // Flips every half second: grows for 0.5 s, then shrinks for 0.5 s, so the scale
