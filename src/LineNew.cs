@@ -121,7 +121,7 @@ public class LineNew : MonoBehaviour {
                 if(nearLine > -1)
                 {
                     timeCounting = true;
-                    lines[CalculateNearLine(touchPos)].GetComponent<LineRotation>().StartRotation();
+                    lines[nearLine].GetComponent<LineRotation>().StartRotation();
                     clickedLine = nearLine;
                     clickedBefore = true;
                 }
