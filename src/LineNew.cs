@@ -520,16 +520,16 @@ public class LineNew : MonoBehaviour {
     int CalculateNearLine(Vector2 touchPos)
     {
         // 1000 is only a starting bound; the 4-unit check does the limiting.
-        float dist = 1000f;
+        float nearestDistance = 1000f;
         int index = -1;
         for (int i = 0; i < lines.Length; i++)
         {
-            float temp = Vector2.Distance(touchPos, lines[i].transform.position);
+            float distance = Vector2.Distance(touchPos, lines[i].transform.position);
             // Ties keep the lower index; returns -1 when no line is within 4 units.
-            if (temp < dist && temp < 4f)
+            if (distance < nearestDistance && distance < 4f)
             {
                 index = i;
-                dist = temp;
+                nearestDistance = distance;
             }
         }
         return index;
