@@ -40,9 +40,7 @@ public class Targets : MonoBehaviour {
             // The sprite is cleared so the star stays gone while the object remains.
             if(finishingTime > 1)
             {
-                Sprite sp = null;
-                GetComponent<SpriteRenderer>().sprite = sp;
-                Destroy(sp);
+                GetComponent<SpriteRenderer>().sprite = null;
                 isFinishing = false;
             }
         }
